@@ -1,0 +1,8 @@
+namespace TelbeLia
+{
+    public enum Language
+    {
+        CN = 0,
+        Other = 1
+    }
+}
