@@ -1,6 +1,5 @@
 using Android.Content;
 using Android.Graphics;
-using Android.Net.Wifi;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
@@ -18,6 +17,9 @@ namespace TelbeLia
     /// </summary>
     public class FileHelper
     {
+        /// <summary>The site list file.</summary>
+        public const string FILENAME = "domains.xml";
+
         private Context _context;
         private string _filename;
         private string _directory;
