@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Net;
 using Android.Webkit;
 using TelbeLia.Model;
-using Java.Interop;
 using Java.Lang;
 using System;
 using Uri = Android.Net.Uri;
@@ -103,11 +102,11 @@ namespace TelbeLia.Utils
             var intent = new Intent(Intent.ActionGetContent);
             intent.AddCategory(Intent.CategoryOpenable);
             intent.SetType("*/*");
-            var intentChooser = Intent.CreateChooser(intent, context.Resources.GetString(Resource.String.choice_file));
             if (fileChooserParams.Mode == ChromeFileChooserMode.OpenMultiple)
             {
-                intentChooser.PutExtra(Intent.ExtraAllowMultiple, true);
+                intent.PutExtra(Intent.ExtraAllowMultiple, true);
             }
+            var intentChooser = Intent.CreateChooser(intent, context.Resources.GetString(Resource.String.choice_file));
             ((Activity)context).StartActivityForResult(intentChooser, Convert.ToInt32(RequestOperationType.SelectFilesRequestFromNative));
             return true;
         }
