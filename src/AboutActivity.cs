@@ -81,16 +81,16 @@ namespace TelbeLia
         }
 
         /// <summary>
-        /// Privacy policies open as plain text. User agreement, licence and any other type open in
-        /// the web view.
+        /// The plain privacy policy opens as text. The CN privacy policy, user agreement, licence
+        /// and any other type open in the web view, as their content is an address.
         /// </summary>
         System.Type GetPolicyAcitivityType(PolicyType policyType)
         {
             switch (policyType)
             {
                 case PolicyType.PrivacyPolicy:
-                case PolicyType.PrivacyPolicy_CN:
                     return typeof(PolicyTextViewActivity);
+                case PolicyType.PrivacyPolicy_CN:
                 case PolicyType.OpenSourceLicense:
                 case PolicyType.UserAgreement:
                     return typeof(PolicyWebViewActivity);
