@@ -106,11 +106,7 @@ namespace Android.Net
 
 namespace Android.Net.Http
 {
-    public class SslError : Java.Lang.Object
-    {
-        public SslError(string url) { Url = url; }
-        public string Url { get; }
-    }
+    public class SslError : Java.Lang.Object { }
 }
 
 namespace Android.OS
@@ -120,7 +116,6 @@ namespace Android.OS
     public class Handler : Java.Lang.Object
     {
         public bool PostDelayed(Action action, long delayMillis) { Phone.Current.Post(action, delayMillis); return true; }
-        public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) => PostDelayed(r.Run, delayMillis);
     }
 
     public static class Build
@@ -176,7 +171,6 @@ namespace Android.Content
     {
         public virtual AssetManager Assets { get; } = new AssetManager();
         public virtual Resources Resources { get; } = new Resources();
-        public Context ApplicationContext => Phone.Current.Application;
         public string GetString(int resId) => Resources.GetString(resId);
 
         public Java.IO.File GetExternalFilesDir(string type)
@@ -327,7 +321,6 @@ namespace Android.App
 
     public class Application : ContextWrapper
     {
-        public Application() { }
         public Application(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) { }
         public static Context Context => Phone.Current.Application;
         public virtual void OnCreate() { }
@@ -336,15 +329,10 @@ namespace Android.App
     public class Activity : ContextWrapper
     {
         internal View Content;
-        internal Activity Caller;
-        internal int RequestCode = -1;
-        internal Result ResultCode = Result.Canceled;
-        internal Intent ResultData;
 
         public Intent Intent { get; set; }
         public Application Application => Phone.Current.Application;
         public string Title { get; set; }
-        public Window Window { get; } = new Window();
         public LayoutInflater LayoutInflater => LayoutInflater.From(this);
         public bool IsFinishing { get; internal set; }
 
@@ -364,13 +352,11 @@ namespace Android.App
 
         public override void StartActivity(Intent intent) => Phone.Current.Start(intent, this, -1);
         public void StartActivityForResult(Intent intent, int requestCode) => Phone.Current.Start(intent, this, requestCode);
-        public void SetResult(Result resultCode, Intent data = null) { ResultCode = resultCode; ResultData = data; }
         public void Finish() => Phone.Current.Finish(this);
         public void FinishAffinity() { foreach (var a in Phone.Current.Stack.ToList()) a.Finish(); }
         public void RequestPermissions(string[] permissions, int requestCode) => Phone.Current.RequestPermissions(this, permissions, requestCode);
 
         // Already on the UI thread, so the action runs at once, as on Android.
-        public void RunOnUiThread(Action action) => action();
         public void RunOnUiThread(Java.Lang.IRunnable action) => action.Run();
     }
 

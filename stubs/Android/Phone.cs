@@ -95,10 +95,10 @@ namespace PhoneStandIn
             Run(() =>
             {
                 var type = types.FirstOrDefault(t => t.GetCustomAttribute<ApplicationAttribute>() != null);
-                Application = type == null ? new Application() : (Application)Activator.CreateInstance(type, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+                Application = (Application)Activator.CreateInstance(type, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
                 Application.OnCreate();
             });
-            Post(() => Launch(activity, new Intent(Intent.ActionMain), null, -1));
+            Post(() => Launch(activity, new Intent(Intent.ActionMain)));
             RunDue();
         }
 
@@ -207,7 +207,7 @@ namespace PhoneStandIn
         {
             if (intent.Component != null)
             {
-                Post(() => Launch(intent.Component, intent, caller, requestCode));
+                Post(() => Launch(intent.Component, intent));
                 return;
             }
 
@@ -245,12 +245,10 @@ namespace PhoneStandIn
             else throw new ActivityNotFoundException("No Activity found to handle " + intent);
         }
 
-        void Launch(Type type, Intent intent, Activity caller, int requestCode)
+        void Launch(Type type, Intent intent)
         {
             var activity = (Activity)Activator.CreateInstance(type, true);
             activity.Intent = intent;
-            activity.Caller = caller;
-            activity.RequestCode = requestCode;
             activity.Title = type.GetCustomAttribute<ActivityAttribute>().Label;
             Stack.Add(activity);
             activity.Create();
@@ -264,8 +262,6 @@ namespace PhoneStandIn
             var wasTop = Stack.LastOrDefault() == activity;
             Stack.Remove(activity);
             Dialogs.RemoveAll(d => d.Owner == activity);
-            if (activity.Caller != null && activity.RequestCode >= 0)
-                Post(() => activity.Caller.ActivityResult(activity.RequestCode, activity.ResultCode, activity.ResultData));
             if (wasTop && Stack.Count > 0)
             {
                 var below = Stack.Last();

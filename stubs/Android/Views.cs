@@ -48,9 +48,8 @@ namespace Android.Views
 
     public class View : Java.Lang.Object
     {
-        public View(Context context) { Context = context; }
+        public View(Context context) { }
 
-        public Context Context { get; }
         public int Id { get; set; } = -1;
         public ViewStates Visibility { get; set; }
         public bool Enabled { get; set; } = true;
@@ -99,7 +98,6 @@ namespace Android.Widget
 
     public class LinearLayout : ViewGroup { public LinearLayout(Context context) : base(context) { } }
     public class RelativeLayout : ViewGroup { public RelativeLayout(Context context) : base(context) { } }
-    public class FrameLayout : ViewGroup { public FrameLayout(Context context) : base(context) { } }
     public class ProgressBar : View { public ProgressBar(Context context) : base(context) { } }
 
     public class TextView : View
@@ -234,7 +232,6 @@ namespace Android.Widget
         {
             public ItemLongClickEventArgs(int position) { Position = position; }
             public int Position { get; }
-            public bool Handled { get; set; } = true;
         }
     }
 

@@ -38,7 +38,6 @@ namespace Android.Webkit
     public class JsResult : Java.Lang.Object
     {
         public void Confirm() => Phone.Current.Events.Add("page: the alert was confirmed");
-        public void Cancel() => Phone.Current.Events.Add("page: the alert was cancelled");
     }
 
     public static class GeolocationPermissions
@@ -163,7 +162,7 @@ namespace Android.Webkit
             }
             catch (HttpRequestException e) when (e.InnerException is AuthenticationException)
             {
-                client.OnReceivedSslError(this, new SslErrorHandler(() => Fetch(url, user, password, true, push), () => client.OnPageFinished(this, url)), new SslError(url));
+                client.OnReceivedSslError(this, new SslErrorHandler(() => Fetch(url, user, password, true, push), () => client.OnPageFinished(this, url)), new SslError());
                 return;
             }
             catch (Exception e) when (e is HttpRequestException || e is OperationCanceledException || e is InvalidOperationException)
