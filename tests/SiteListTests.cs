@@ -13,10 +13,14 @@ namespace TelbeLia.Tests
             var crm = Site("Crm", "http://127.0.0.1:9/Crm/");
             crm.Favico = "icon.png";
             File.Copy(Png(), Path.Combine(DataDir, "icon.png"));
-            SaveSites(crm, Site("Erp", "http://127.0.0.1:9/Erp/", lastVisit: true));
+            var page = Site("Page", "http://127.0.0.1:9/Page/");
+            page.Favico = "page.png";
+            File.WriteAllText(Path.Combine(DataDir, "page.png"), "<html>no icon here</html>");
+            SaveSites(crm, Site("Erp", "http://127.0.0.1:9/Erp/", lastVisit: true), page);
             var screen = Start("SettingsActivity");
             Assert.Matches("favIco ImageView image 200x200\\s+menuText TextView \"Crm\"\\s+urlText TextView \"http://127.0.0.1:9/Crm/\"", screen);
             Assert.Matches("noFavIco TextView \"E\" background textviewbackground\\s+menuText TextView \"Erp\"", screen);
+            Assert.Matches("row 2\\s+favIco ImageView\\s+menuText TextView \"Page\"", screen);
 
             Assert.Contains("[MainActivity] Crm", Do("item domain_list 0"));
             Assert.True(Sites[0].IsLastVisit);

@@ -322,16 +322,20 @@ namespace Android.Graphics
     /// <summary>Decodes PNG, ICO, JPEG and the other formats Skia reads; null for anything else.</summary>
     public static class BitmapFactory
     {
-        public static Bitmap DecodeFile(string pathName) => File.Exists(pathName) ? Decode(SKBitmap.Decode(pathName)) : null;
+        public static Bitmap DecodeFile(string pathName) => File.Exists(pathName) ? Decode(File.ReadAllBytes(pathName)) : null;
 
         public static Bitmap DecodeStream(Stream stream)
         {
             var data = new MemoryStream();
             stream.CopyTo(data);
-            return Decode(SKBitmap.Decode(data.ToArray()));
+            return Decode(data.ToArray());
         }
 
-        static Bitmap Decode(SKBitmap bitmap) => bitmap == null ? null : new Bitmap(bitmap);
+        static Bitmap Decode(byte[] data)
+        {
+            using var codec = SKCodec.Create(new SKMemoryStream(data));
+            return codec == null ? null : new Bitmap(SKBitmap.Decode(codec));
+        }
     }
 }
 
