@@ -25,6 +25,10 @@ namespace TelbeLia.Tests
             screen = Do("wait 100");
             Assert.Contains("webview WebView address " + erp + " title \"Erp home\"", screen);
             Assert.DoesNotContain("progressbar_container", screen);
+
+            Assert.Contains("title \"Crm home\"", Do("link " + crm, "wait 100"));
+            Assert.Contains("title \"Erp home\"", Do("back", "wait 100"));
+            Assert.Contains("(home screen", Do("back"));
         }
 
         [Fact]

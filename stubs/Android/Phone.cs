@@ -21,7 +21,6 @@ using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 
-
 namespace PhoneStandIn
 {
     public class Phone
@@ -70,8 +69,9 @@ namespace PhoneStandIn
             Directory.CreateDirectory(dir);
             foreach (var f in File.ReadLines(Path.Combine(AppDir, "R.txt")).Select(l => l.Split(' ')).Where(f => f[0] == "int"))
             {
-                names[Convert.ToInt32(f[3], 16)] = f[2];
-                ids[f[1] + "/" + f[2]] = Convert.ToInt32(f[3], 16);
+                var value = Convert.ToInt32(f[3], 16);
+                names[value] = f[2];
+                ids[f[1] + "/" + f[2]] = value;
             }
             foreach (var file in Directory.GetFiles(Path.Combine(AppDir, "Resources", "values")))
                 foreach (var s in XDocument.Load(file).Root.Elements("string"))
