@@ -151,13 +151,13 @@ namespace Android.Webkit
                 return;
             }
 
-            var request = new HttpRequestMessage(HttpMethod.Get, url);
-            request.Headers.UserAgent.ParseAdd(UserAgent);
-            if (user != null)
-                request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password)));
             HttpResponseMessage response;
             try
             {
+                var request = new HttpRequestMessage(HttpMethod.Get, url);
+                request.Headers.UserAgent.ParseAdd(UserAgent);
+                if (user != null)
+                    request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password)));
                 response = (anyCertificate ? Unchecked : Checked).Send(request);
             }
             catch (HttpRequestException e) when (e.InnerException is AuthenticationException)
@@ -165,7 +165,7 @@ namespace Android.Webkit
                 client.OnReceivedSslError(this, new SslErrorHandler(() => Fetch(url, user, password, true, push), () => client.OnPageFinished(this, url)), new SslError());
                 return;
             }
-            catch (Exception e) when (e is HttpRequestException || e is OperationCanceledException || e is InvalidOperationException)
+            catch (Exception e) when (e is HttpRequestException || e is OperationCanceledException || e is InvalidOperationException || e is UriFormatException)
             {
                 Fail(url, e.Message);
                 return;
