@@ -16,6 +16,7 @@ namespace TelbeLia
             base.OnCreate(savedInstanceState);
             // Starts reporting before anything else so crashes during startup are recorded.
             AppCenter.Start("APPCENTER_APP_SECRET", typeof(Analytics), typeof(Crashes));
+            ConfigHelper.InitConfig(BaseContext);
             SetContentView(Resource.Layout.StartupLayout);
             FileHelper mFileHelper = new FileHelper(BaseContext, "domains.xml");
             // Run fires after 1500 ms on this thread's looper, so the startup layout stays visible

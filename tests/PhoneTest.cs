@@ -24,7 +24,12 @@ namespace TelbeLia.Tests
         protected Phone Phone;
         readonly List<IDisposable> servers = new List<IDisposable>();
 
-        protected PhoneTest() { Phone = new Phone(typeof(Resource).Assembly, Dir); }
+        protected PhoneTest()
+        {
+            // A new process: no config read yet.
+            typeof(ConfigHelper).GetProperty(nameof(ConfigHelper.Config)).SetValue(null, null);
+            Phone = new Phone(typeof(Resource).Assembly, Dir);
+        }
 
         protected string DataDir => Phone.BaseContext.GetExternalFilesDir("/data").ToString();
 

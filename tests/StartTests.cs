@@ -75,6 +75,7 @@ namespace TelbeLia.Tests
             SaveSites();
             Restart("StartupActivity");
             Assert.Contains("[SettingsActivity]", Do("wait 1500"));
+            Assert.Matches("row 0\\s+- TextView \"Privacy policy\"\\s+row 1\\s+- TextView \"User agreement\"", Do("cancel", "tap btn_about"));
         }
     }
 }
