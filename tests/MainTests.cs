@@ -153,7 +153,9 @@ namespace TelbeLia.Tests
             Do("upload */*");
             Assert.Contains("page received: file://" + a + "\n", Do("result " + a + " " + b).Replace("\r", ""));
             Do("upload */*");
-            Assert.Contains("page received: no file", Do("result"));
+            screen = Do("back");
+            Assert.Contains("page received: no file", screen);
+            Assert.Contains("[MainActivity]", screen);
             Do("upload image/*");
             Assert.Contains("page received: no file", Do("back"));
         }

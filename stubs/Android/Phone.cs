@@ -329,6 +329,7 @@ namespace PhoneStandIn
                 case "choose":
                     var which = int.Parse(rest);
                     if (dialog?.ItemHandler == null) throw new ArgumentException("no list to choose from");
+                    if (which >= (dialog.Items?.Length ?? dialog.Adapter.Count)) throw new ArgumentException("no item " + which);
                     Run(() => { dialog.ItemHandler(dialog, new DialogClickEventArgs(which)); Dismiss(dialog); });
                     break;
                 case "ok":
@@ -338,6 +339,8 @@ namespace PhoneStandIn
                     Run(() => { button(dialog, new DialogClickEventArgs(words[0] == "ok" ? -1 : -2)); Dismiss(dialog); });
                     break;
                 case "back":
+                    // Back in the file picker cancels it, as a result with no file does.
+                    if (picker != null) goto case "result";
                     if (dialog != null) { if (dialog.Cancelable) Run(() => Dismiss(dialog)); }
                     else if (activity != null) Run(activity.OnBackPressed);
                     break;
@@ -427,7 +430,7 @@ namespace PhoneStandIn
                 if (d.NegativeText != null) sb.AppendLine("  cancel: " + d.NegativeText);
             }
             if (prompt != null) sb.AppendLine("permission prompt: " + string.Join(", ", prompt.Value.Permissions) + " (grant / deny)");
-            if (picker != null) sb.AppendLine("picker open (result FILE...; no file cancels)");
+            if (picker != null) sb.AppendLine("picker open (result FILE...; no file or back cancels)");
             foreach (var toast in Toasts) sb.AppendLine("toast: " + toast);
             foreach (var e in Events) sb.AppendLine(e);
             Toasts.Clear();
