@@ -8,7 +8,7 @@ using Microsoft.AppCenter.Crashes;
 
 namespace TelbeLia
 {
-    [Activity(Theme = "@android:style/Theme.NoTitleBar.Fullscreen", MainLauncher = true, ScreenOrientation = ScreenOrientation.Portrait)]
+    [Activity(Theme = "@android:style/Theme.NoTitleBar.Fullscreen", ScreenOrientation = ScreenOrientation.Portrait)]
     class StartupActivity : Activity
     {
         protected override void OnCreate(Bundle savedInstanceState)

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace TelbeLia.Tests
 {
-    /// <summary>Jobs 1 and 2: the two launchers, the consent dialog and the routing.</summary>
+    /// <summary>Jobs 1 and 2: the launcher, StartupActivity, the consent dialog and the routing.</summary>
     public class StartTests : PhoneTest
     {
         [Fact]
@@ -10,6 +10,7 @@ namespace TelbeLia.Tests
         {
             var screen = Start();
             Assert.Contains("log I/AppCenter: started with Analytics, Crashes", screen);
+            Assert.DoesNotContain("other launcher", screen);
             Assert.Contains("customDialogTitleTxtView TextView \"User agreement and privacy policy\"", screen);
             Assert.Contains("the [《User agreement》] and the [《Privacy policy》]", screen);
 
