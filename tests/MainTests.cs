@@ -110,6 +110,10 @@ namespace TelbeLia.Tests
             Assert.Contains("dialog: This website asks you to sign in", screen);
             Assert.Contains("ckb_remember CheckBox \"Remember me\" checked", screen);
             Assert.Contains("title \"Sec home\"", Do("type txt_username bob", "type txt_userpassword pw", "ok", "wait 100"));
+
+            File.WriteAllText(stored, "<WindowsAuthenticationUserInfo xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:nil=\"true\" />");
+            Restart();
+            Assert.Contains("dialog: This website asks you to sign in", Do("wait 100"));
         }
 
         [Fact]

@@ -101,12 +101,11 @@ namespace TelbeLia.Utils
             progressbarContainer.Visibility = ViewStates.Gone;
             if (isWindowsAuthFileExist)
             {
-                if (userInfo != null)
+                if (userInfo != null && handler.UseHttpAuthUsernamePassword())//返回false表示上次输入错误
                 {
                     handler.Proceed(userInfo.UserName, userInfo.PassWord);
                 }
-
-                if (!handler.UseHttpAuthUsernamePassword())//返回false表示上次输入错误
+                else
                 {
                     ShowWindowsAuthenticationDialog(handler, handler.UseHttpAuthUsernamePassword());
                 }

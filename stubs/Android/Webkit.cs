@@ -78,6 +78,7 @@ namespace Android.Webkit
         readonly Action<string, string> proceed;
         readonly Action cancel;
         readonly bool rejected;
+        bool answered;
 
         internal HttpAuthHandler(bool rejected, Action<string, string> proceed, Action cancel)
         {
@@ -88,8 +89,9 @@ namespace Android.Webkit
 
         /// <summary>False when the credentials last sent for this request were rejected.</summary>
         public bool UseHttpAuthUsernamePassword() => !rejected;
-        public void Proceed(string username, string password) => proceed(username, password);
-        public void Cancel() => cancel();
+        /// <summary>Only the first answer counts, as on Android; later ones are ignored.</summary>
+        public void Proceed(string username, string password) { if (!answered) { answered = true; proceed(username, password); } }
+        public void Cancel() { if (!answered) { answered = true; cancel(); } }
     }
 
     public class SslErrorHandler : Java.Lang.Object
