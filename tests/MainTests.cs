@@ -91,10 +91,13 @@ namespace TelbeLia.Tests
             var sec = Fenlelin("Sec", user: "bob", password: "pw");
             StartWith(Site("Sec", sec));
             Assert.Contains("dialog: This website asks you to sign in", Do("wait 100"));
-            Assert.Contains("toast: Please enter the user name and the password", Do("type txt_username bob", "ok"));
+            var screen = Do("type txt_username bob", "ok");
+            Assert.Contains("toast: Please enter the user name and the password", screen);
+            Assert.Contains("dialog: This website asks you to sign in", screen);
+            Assert.Contains("webview WebView address " + sec + " title", Do("cancel"));
 
             Restart();
-            var screen = Do("wait 100", "type txt_username bob", "type txt_userpassword pw", "tap ckb_remember", "ok", "wait 100");
+            screen = Do("wait 100", "type txt_username bob", "type txt_userpassword pw", "tap ckb_remember", "ok", "wait 100");
             Assert.Contains("title \"Sec home\"", screen);
             var stored = Path.Combine(DataDir, "windowsauth.xml");
             Assert.Contains("<PassWord>pw</PassWord>", File.ReadAllText(stored));

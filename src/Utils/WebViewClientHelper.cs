@@ -165,6 +165,8 @@ namespace TelbeLia.Utils
                   if (string.IsNullOrEmpty(userName) || string.IsNullOrEmpty(password))
                   {
                       Toast.MakeText(context, context.Resources.GetString(Resource.String.password_null), ToastLength.Short).Show();
+                      authDialog.Dismiss();
+                      ShowWindowsAuthenticationDialog(handler, isRequestSuccess);
                       return;
                   }
                   if (ckb_remember.Checked)
@@ -180,6 +182,7 @@ namespace TelbeLia.Utils
               })
               .SetNegativeButton(context.Resources.GetString(Resource.String.no), (s, e) =>
               {
+                  handler.Cancel();
                   authDialog.Dispose();
                   authDialog = null;
               });

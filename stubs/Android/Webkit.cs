@@ -179,13 +179,14 @@ namespace Android.Webkit
                 {
                     var host = new Uri(url).Host;
                     var challenge = string.Join(" ", response.Headers.WwwAuthenticate.Select(h => h.Parameter));
+                    var page = response.Content.ReadAsStringAsync().Result;
                     if (user != null) rejected.Add(host + "\n" + user + "\n" + password);
                     var handler = new HttpAuthHandler(user != null, (u, p) =>
                     {
                         // Credentials this server already refused are not sent again, so no loop.
                         if (!rejected.Contains(host + "\n" + u + "\n" + p))
                             Phone.Current.Post(() => Fetch(url, u, p, anyCertificate, push), NetworkDelay);
-                    }, () => client.OnPageFinished(this, url));
+                    }, () => Show(url, page, push)); // cancelled: the 401 response is the page
                     client.OnReceivedHttpAuthRequest(this, handler, host, Regex.Match(challenge, "realm=\"([^\"]*)\"").Groups[1].Value);
                     return;
                 }
