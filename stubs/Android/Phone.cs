@@ -372,9 +372,13 @@ namespace PhoneStandIn
                 case "link":
                 case "upload":
                 case "alert":
+                case "locate":
+                case "download":
                     var page = FindWebView(activity?.Content) ?? throw new ArgumentException("no web page on the screen");
                     if (words[0] == "link") Run(() => page.FollowLink(rest));
                     else if (words[0] == "alert") Run(() => page.Alert(rest));
+                    else if (words[0] == "locate") Run(page.Locate);
+                    else if (words[0] == "download") Run(() => page.Download(rest));
                     else Run(() => page.Upload(words[1], words.Length > 2 && words[2] == "multiple"));
                     break;
                 case "wait":

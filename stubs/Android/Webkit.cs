@@ -245,6 +245,22 @@ namespace Android.Webkit
                 Phone.Current.Events.Add("page: the file input did nothing");
         }
 
+        /// <summary>The page's script asks for the phone's location.</summary>
+        internal void Locate()
+        {
+            if (Settings.JavaScriptEnabled && Url != null)
+                chrome?.OnGeolocationPermissionsShowPrompt(new Uri(Url).GetLeftPart(UriPartial.Authority) + "/", new Geolocation());
+        }
+
+        /// <summary>The page starts a download of the address (a link with the download attribute).</summary>
+        internal void Download(string url) => downloads?.OnDownloadStart(url, UserAgent, null, "application/octet-stream", -1);
+
+        class Geolocation : Java.Lang.Object, GeolocationPermissions.ICallback
+        {
+            public void Invoke(string origin, bool allow, bool retain) =>
+                Phone.Current.Events.Add("page: location " + (allow ? "allowed" : "refused") + " for " + origin + (retain ? ", remembered" : ""));
+        }
+
         class Request : Java.Lang.Object, IWebResourceRequest
         {
             public Request(Android.Net.Uri url) { Url = url; }
