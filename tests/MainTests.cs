@@ -120,7 +120,7 @@ namespace TelbeLia.Tests
         }
 
         [Fact]
-        public void LinksCallOpenOtherAppsDownloadAndAlert()
+        public void LinksCallOpenOtherAppsDownloadAlertAndAskForTheLocation()
         {
             var crm = Fenlelin("Crm");
             StartWith(Site("Crm", crm));
@@ -137,6 +137,11 @@ namespace TelbeLia.Tests
 
             Assert.Contains("dialog \"Message\": hi", Do("alert hi"));
             Assert.Contains("page: the alert was confirmed", Do("ok"));
+
+            var origin = new Uri(crm).GetLeftPart(UriPartial.Authority) + "/";
+            Assert.Contains("dialog \"Notice\": " + origin + " asks for the location of this phone. Allow it?", Do("locate"));
+            Assert.Contains("page: location refused for " + origin, Do("cancel"));
+            Assert.Contains("page: location allowed for " + origin, Do("locate", "ok"));
         }
 
         [Fact]

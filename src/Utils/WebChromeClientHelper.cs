@@ -128,7 +128,8 @@ namespace TelbeLia.Utils
         public override void OnGeolocationPermissionsShowPrompt(string origin,
      GeolocationPermissions.ICallback callback)
         {
-            callback.Invoke(origin, true, false);
+            DialogHelper.ShowMessageDialog(context, context.Resources.GetString(Resource.String.notice), string.Format(context.Resources.GetString(Resource.String.location_request), origin),
+                (s, e) => callback.Invoke(origin, true, false), (s, e) => callback.Invoke(origin, false, false));
             base.OnGeolocationPermissionsShowPrompt(origin, callback);
         }
     }
