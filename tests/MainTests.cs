@@ -134,6 +134,7 @@ namespace TelbeLia.Tests
             Assert.Contains("toast: No app on this phone can open the link", Do("link alipays://x"));
             Assert.Contains("toast: No Activity found to handle Intent { act=android.intent.action.VIEW dat=weixin://x }", Do("link weixin://x"));
             Assert.Contains("browser: opening " + crm + "GeneratedResources/favicon.ico", Do("link " + crm + "GeneratedResources/favicon.ico", "wait 100"));
+            Assert.Contains("toast: No app on this phone can open the link", Do("download blob:" + crm + "1"));
 
             Assert.Contains("dialog \"Message\": hi", Do("alert hi"));
             Assert.Contains("page: the alert was confirmed", Do("ok"));

@@ -1,6 +1,7 @@
 using Android.Content;
 using Android.Net;
 using Android.Webkit;
+using Android.Widget;
 using Java.Lang;
 
 namespace TelbeLia.Utils
@@ -18,7 +19,14 @@ namespace TelbeLia.Utils
         {
             Uri uri = Uri.Parse(url);
             Intent intent = new Intent(Intent.ActionView, uri);
-            context.StartActivity(intent);
+            try
+            {
+                context.StartActivity(intent);
+            }
+            catch (ActivityNotFoundException)
+            {
+                Toast.MakeText(context, Resource.String.open_third_part_fail, ToastLength.Long).Show();
+            }
         }
     }
 }
