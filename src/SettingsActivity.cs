@@ -622,6 +622,7 @@ namespace TelbeLia
 			}
 			else
 			{
+				info.IsLastVisit = domainlist[editIndex].IsLastVisit;
 				domainlist[editIndex] = info;
 				if (!string.IsNullOrEmpty(siteName))
 				{

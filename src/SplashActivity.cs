@@ -117,6 +117,7 @@ namespace TelbeLia
             // Consent is recorded only on agree; Commit writes synchronously.
             btnAgree.Click += (sender, e) =>
             {
+                dialog.Dismiss();
                 Startup();
                 if (_sharedPreferencesEditor != null)
                 {

@@ -20,10 +20,14 @@ namespace TelbeLia
             SetContentView(Resource.Layout.StartupLayout);
             FileHelper mFileHelper = new FileHelper(BaseContext, "domains.xml");
             // Run fires after 1500 ms on this thread's looper, so the startup layout stays visible
-            // that long.
+            // that long; it does nothing once the user has left with Back.
             new Handler().PostDelayed(Run, 1500);
             void Run()
             {
+                if (IsFinishing)
+                {
+                    return;
+                }
                 Intent intent;
                 // Both a missing file and an empty address list send the user to settings.
                 if (mFileHelper.IsDomainFileExist())

@@ -53,7 +53,7 @@ namespace TelbeLia.Utils
             }
             catch (WebException ex)
             {
-                HttpWebResponse resp = (HttpWebResponse)ex.Response;
+                using HttpWebResponse resp = (HttpWebResponse)ex.Response;
                 if (resp != null && resp.StatusCode == HttpStatusCode.Unauthorized)
                 {
                     return true;
@@ -130,8 +130,9 @@ namespace TelbeLia.Utils
 					}
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				(ex as WebException)?.Response?.Dispose();
 				if (isFenlelinApp)
 				{
                     var uri = new Uri(url);
@@ -247,8 +248,9 @@ namespace TelbeLia.Utils
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                (ex as WebException)?.Response?.Dispose();
                 //处理有些页面没有网站图标的情况
                 return false;
             }
