@@ -36,6 +36,7 @@ namespace TelbeLia.Tests
             Assert.DoesNotContain("edit_site_name", screen);
             Assert.Contains("toast: Please enter the address of the website", Do("ok"));
             Assert.Contains("toast: The address must start with http:// or https://", Do("tap domain_add", "type edit_site_address ftp://x", "ok"));
+            Assert.Contains("toast: The address must start with http:// or https://", Do("tap domain_add", "type edit_site_address http://", "ok"));
             screen = Do("tap domain_add", "type edit_site_address I want exception", "ok");
             Assert.Contains("log E/AppCenter: tracked error System.Exception: I want exception", screen);
             Assert.Contains("toast: The address must start with http:// or https://", screen);

@@ -30,7 +30,7 @@ namespace TelbeLia.Utils
         {
             var regex = new Regex("^http(s)?://.*$", RegexOptions.IgnoreCase);
             var match = regex.Match(url);
-            if (!match.Success)
+            if (!match.Success || !Uri.TryCreate(url, UriKind.Absolute, out _))
             {
                 return false;
             }
