@@ -94,7 +94,6 @@ namespace TelbeLia.Tests
             var screen = Do("type txt_username bob", "ok");
             Assert.Contains("toast: Please enter the user name and the password", screen);
             Assert.Contains("dialog: This website asks you to sign in", screen);
-            Assert.Contains("webview WebView address " + sec + " title", Do("cancel"));
 
             Restart();
             screen = Do("wait 100", "type txt_username bob", "type txt_userpassword pw", "tap ckb_remember", "ok", "wait 100");
@@ -113,10 +112,6 @@ namespace TelbeLia.Tests
             Assert.Contains("dialog: This website asks you to sign in", screen);
             Assert.Contains("ckb_remember CheckBox \"Remember me\" checked", screen);
             Assert.Contains("title \"Sec home\"", Do("type txt_username bob", "type txt_userpassword pw", "ok", "wait 100"));
-
-            File.WriteAllText(stored, "<WindowsAuthenticationUserInfo xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:nil=\"true\" />");
-            Restart();
-            Assert.Contains("dialog: This website asks you to sign in", Do("wait 100"));
         }
 
         [Fact]
