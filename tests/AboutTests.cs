@@ -3,7 +3,7 @@ using Xunit;
 
 namespace TelbeLia.Tests
 {
-    /// <summary>Jobs 13 to 15: About and the policy pages, the two plain screens, the crash log.</summary>
+    /// <summary>About and the policy pages, the two plain screens, the crash log.</summary>
     public class AboutTests : PhoneTest
     {
         [Fact]

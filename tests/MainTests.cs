@@ -10,7 +10,7 @@ using Xunit;
 
 namespace TelbeLia.Tests
 {
-    /// <summary>Jobs 3 to 7: MainActivity with the web helpers.</summary>
+    /// <summary>MainActivity with the web helpers.</summary>
     public class MainTests : PhoneTest
     {
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace TelbeLia.Tests
 {
-    /// <summary>Jobs 8 to 12: SettingsActivity, the site list.</summary>
+    /// <summary>SettingsActivity, the site list.</summary>
     public class SiteListTests : PhoneTest
     {
         [Fact]

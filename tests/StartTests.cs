@@ -2,7 +2,7 @@ using Xunit;
 
 namespace TelbeLia.Tests
 {
-    /// <summary>Jobs 1 and 2: the launcher, StartupActivity, the consent dialog and the routing.</summary>
+    /// <summary>The launcher, StartupActivity, the consent dialog and the routing.</summary>
     public class StartTests : PhoneTest
     {
         [Fact]
