@@ -73,8 +73,8 @@ namespace TelbeLia
                     }
 
                     var intent = new Intent(currentContext, GetPolicyAcitivityType(policyType));
-                    // Sent as an int under "policyType", the same key PrivacyClickableSpan uses.
-                    intent.PutExtra("policyType", (int)policyType);
+                    // Sent as an int under the key PolicyInfoHelper reads, as PrivacyClickableSpan does.
+                    intent.PutExtra(PolicyInfoHelper.PolicyTypeStr, (int)policyType);
                     StartActivity(intent);
                 };
             }

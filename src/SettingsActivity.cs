@@ -267,11 +267,10 @@ namespace TelbeLia
 
 		public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults)
 		{
-			// Request code 1 is assumed to be the camera request made through
-			// RunTimePermissionHelper from the scan button; scanning starts only if every
-			// requested permission was granted, and an empty result (a cancelled request) counts
-			// as denied.
-			if (requestCode == 1)
+			// The camera request made through RunTimePermissionHelper from the scan button;
+			// scanning starts only if every requested permission was granted, and an empty result
+			// (a cancelled request) counts as denied.
+			if (requestCode == RunTimePermissionHelper.CameraAndExternalStoragePermissionRequestCode)
 			{
 				if (grantResults.Length > 0)
 				{

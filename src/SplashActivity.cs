@@ -71,7 +71,7 @@ namespace TelbeLia
         {
             Intent intent;
 
-            FileHelper fileHelper = new FileHelper(this.BaseContext, "domains.xml");
+            FileHelper fileHelper = new FileHelper(this.BaseContext, FileHelper.FILENAME);
 
             if (fileHelper.IsDomainFileExist())
             {
@@ -189,7 +189,7 @@ namespace TelbeLia
         public override void OnClick(Android.Views.View widget)
         {
             var intent = new Intent(_activity, typeof(PolicyWebViewActivity));
-            intent.PutExtra("policyType", (int)_privacyType);
+            intent.PutExtra(PolicyInfoHelper.PolicyTypeStr, (int)_privacyType);
             _activity.StartActivity(intent);
         }
     }

@@ -18,7 +18,7 @@ namespace TelbeLia
             AppCenter.Start("APPCENTER_APP_SECRET", typeof(Analytics), typeof(Crashes));
             ConfigHelper.InitConfig(BaseContext);
             SetContentView(Resource.Layout.StartupLayout);
-            FileHelper mFileHelper = new FileHelper(BaseContext, "domains.xml");
+            FileHelper mFileHelper = new FileHelper(BaseContext, FileHelper.FILENAME);
             // Run fires after 1500 ms on this thread's looper, so the startup layout stays visible
             // that long; it does nothing once the user has left with Back.
             new Handler().PostDelayed(Run, 1500);
