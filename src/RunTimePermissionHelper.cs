@@ -44,13 +44,13 @@ namespace TelbeLia
         public static void TakeAPicture(Activity activity, RequestOperationType requestOperationType)
         {
             var intent = new Intent(MediaStore.ActionImageCapture);
-            var instanceStatefilePath = new PhotoHelper(activity.BaseContext).GetNewPhotoFile();
+            var photoFile = new PhotoHelper(activity.BaseContext).GetNewPhotoFile();
 
             // The authority must equal the FileProvider authority declared in the manifest, or
             // GetUriForFile throws.
             var providerString = activity.Resources.GetString(Resource.String.provider_string) + ".fileprovider";
 
-            var photoURI = FileProvider.GetUriForFile(activity.BaseContext, providerString, instanceStatefilePath);
+            var photoURI = FileProvider.GetUriForFile(activity.BaseContext, providerString, photoFile);
             intent.PutExtra(MediaStore.ExtraOutput, photoURI);
             // The enum value is the request code, so OnActivityResult can tell which operation
             // asked for the photo.

@@ -395,7 +395,7 @@ namespace TelbeLia
 		/// <summary>
 		/// 进入管理模式
 		/// </summary>
-		private void BindEnterManageMode(Button btn_delete, LinearLayout bar_manage)
+		private void BindEnterManageMode(Button btn_manage, LinearLayout bar_manage)
 		{
 			//加载批量管理按钮的相关信息
 			if (adapter.IsManaged)
@@ -406,13 +406,13 @@ namespace TelbeLia
 				deleteDomainButton.SetBackgroundColor(new Color(189, 189, 189));
 				deleteDomainButton.Enabled = false;
 				selectAll.Checked = false;
-				btn_delete.Text = this.Resources.GetString(Resource.String.select);
+				btn_manage.Text = this.Resources.GetString(Resource.String.select);
 				bar_manage.Visibility = ViewStates.Gone;
 			}
 			else
 			{
 				adapter.IsManaged = true;
-				btn_delete.Text = this.Resources.GetString(Resource.String.exit_edit_website);
+				btn_manage.Text = this.Resources.GetString(Resource.String.exit_edit_website);
 				bar_manage.Visibility = ViewStates.Visible;
 			}
 			adapter.NotifyDataSetChanged();

@@ -207,10 +207,10 @@ namespace TelbeLia.Utils
 			//在原来的网址地址上，拼接资源路径
 			var uri = new Uri(siteUrl);
 
-			var encryptString = uri.LocalPath.Split('/');
-            if (!string.IsNullOrEmpty(encryptString[1]))
+			var pathSegments = uri.LocalPath.Split('/');
+            if (!string.IsNullOrEmpty(pathSegments[1]))
             {
-                resourcePath = encryptString[1] + "/" + resourcePath;
+                resourcePath = pathSegments[1] + "/" + resourcePath;
             }
 
 			string port = uri.Port == -1 ? "" : string.Format(":{0}", uri.Port);
