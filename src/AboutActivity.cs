@@ -38,7 +38,6 @@ namespace TelbeLia
             {
                 menuList.Adapter = adapter;
 
-                var currentContext = this;
                 // Positions follow GetMenuList. CN has privacy policy, user agreement and licence;
                 // other languages have privacy policy and licence. So position 1 means a different
                 // page per language, and position 2 exists only for CN.
@@ -72,7 +71,7 @@ namespace TelbeLia
                         policyType = PolicyType.OpenSourceLicense;
                     }
 
-                    var intent = new Intent(currentContext, GetPolicyAcitivityType(policyType));
+                    var intent = new Intent(this, GetPolicyAcitivityType(policyType));
                     // Sent as an int under the key PolicyInfoHelper reads, as PrivacyClickableSpan does.
                     intent.PutExtra(PolicyInfoHelper.PolicyTypeStr, (int)policyType);
                     StartActivity(intent);

@@ -197,8 +197,6 @@ namespace TelbeLia
         /// </summary>
         public Android.Graphics.Bitmap GetRemoteFavIcoImage(string favicoUrl)
         {
-            Android.Graphics.Bitmap bitmap = null;
-
             var request = WebClientHelper.CreateHttpWebRequest(favicoUrl);
 
             try
@@ -206,8 +204,7 @@ namespace TelbeLia
                 using (var response = request.GetResponse())
                 using (Stream stream = response.GetResponseStream())
                 {
-                    bitmap = BitmapFactory.DecodeStream(stream);
-                    return bitmap;
+                    return BitmapFactory.DecodeStream(stream);
                 }
             }
             catch (System.Exception ex)
@@ -219,8 +216,6 @@ namespace TelbeLia
 
         public Android.Graphics.Bitmap GetLocalFavIcoImage(string filename, string url)
         {
-            Android.Graphics.Bitmap bitmap = null;
-
             // Same directory FileHelper writes to, so a stored file name resolves to the
             // downloaded file.
             string filedir = _context.GetExternalFilesDir(Android.OS.Environment.DataDirectory.ToString()).ToString();
@@ -233,15 +228,12 @@ namespace TelbeLia
             // not saved, so this repeats on every bind.
             if (!file.Exists())
             {
-                bitmap = GetRemoteFavIcoImage(url);
-                return bitmap;
+                return GetRemoteFavIcoImage(url);
             }
             else
             {
-                bitmap = BitmapFactory.DecodeFile(filename);
+                return BitmapFactory.DecodeFile(filename);
             }
-
-            return bitmap;
         }
     }
 }

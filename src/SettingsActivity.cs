@@ -297,7 +297,6 @@ namespace TelbeLia
 
 		private void ScanQRCode()
 		{
-			ZXing.Result result = null;
 			// Scanner setup and the awaited Scan run on the UI thread so the results can be
 			// written to currentDomainEditText afterwards.
 			RunOnUiThread(new Runnable(async () =>
@@ -317,7 +316,7 @@ namespace TelbeLia
 
 				customOverlay.Click += (changeSender, changeEvent) => { scanner.ToggleTorch(); };
 
-				result = await scanner.Scan(opts);
+				var result = await scanner.Scan(opts);
 
 				if (result == null)
 				{
@@ -659,8 +658,7 @@ namespace TelbeLia
 
 		private string DecodeUserInputUrl(string url)
 		{
-			url = WebUtility.UrlDecode(url);
-			return url;
+			return WebUtility.UrlDecode(url);
 		}
 
 		/// <summary>

@@ -179,15 +179,13 @@ namespace TelbeLia.Utils
         public static bool IsFenlelinApp(string url, out string faviconUrl)
 		{
             faviconUrl = GetFenlelinFaviconUrl(url);
-            bool f = IsFenlelinFaviconUrl(faviconUrl);
-            if (f)
+            if (IsFenlelinFaviconUrl(faviconUrl))
             {
                 return true;
             }
 
 			faviconUrl = GetFenlelinFaviconUrl(url, true);
-			f = IsFenlelinFaviconUrl(faviconUrl);
-			if (f)
+			if (IsFenlelinFaviconUrl(faviconUrl))
 			{
 				return true;
 			}
