@@ -72,7 +72,6 @@ namespace TelbeLia
                     }
 
                     var intent = new Intent(this, GetPolicyAcitivityType(policyType));
-                    // Sent as an int under the key PolicyInfoHelper reads, as PrivacyClickableSpan does.
                     intent.PutExtra(PolicyInfoHelper.PolicyTypeStr, (int)policyType);
                     StartActivity(intent);
                 };
